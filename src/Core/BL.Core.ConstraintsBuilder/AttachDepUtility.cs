@@ -74,6 +74,7 @@ namespace BL.Core.ConstraintsBuilder
                 return constrains;
             }
 
+            constrains = constrains.ToList();
             // filter base constraints and behaviral constraints separately if needed
             bool foundBaseConsWithLVI = false;
             bool foundBehavioralConsWithLVI = false;
