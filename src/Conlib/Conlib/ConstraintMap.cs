@@ -45,7 +45,6 @@ namespace BL.Core.ConstraintsBuilder
             {
                 foreach (var type in assembly.GetTypes())
                 {
-                    string className = type.Name;
                     if (type.IsClass)
                     {
                         Attribute[] attrsList = type.GetCustomAttributes(typeof(ConstraintSettingClassAttribute), false) as Attribute[];
@@ -82,7 +81,6 @@ namespace BL.Core.ConstraintsBuilder
 
             foreach (MethodInfo method in methods)
             {
-                string nameMethod = method.Name;
                 if (CheckHostNodeExisting(method))
                 {
                     ConsMethodInfo consMethodInfo = ConstructConsMethodInfo(level, typeClass.Name, method, setName);
@@ -126,9 +124,7 @@ namespace BL.Core.ConstraintsBuilder
         {
             try
             {
-                HostNodeAttribute[] hostNodeAttrs = null;
-
-                hostNodeAttrs = (method.GetCustomAttributes(typeof(HostNodeAttribute), false) as HostNodeAttribute[]);
+                HostNodeAttribute[] hostNodeAttrs = (method.GetCustomAttributes(typeof(HostNodeAttribute), false) as HostNodeAttribute[]);
 
                 if (hostNodeAttrs.Length == 0)
                 {
