@@ -162,26 +162,26 @@ namespace BL.Core.ConstraintsBuilder
                             }
                         }
                     }
-                    IDictionary<string, IList<KeyValuePair<string, ConsMethodInfo>>> dicFeildConsMethod = null;
+                    IDictionary<string, IList<KeyValuePair<string, ConsMethodInfo>>> dicFieldConsMethod = null;
                     if (dicSetFieldMethodMethodInfo.Keys.Contains(setName))
                     {
-                        dicFeildConsMethod = dicSetFieldMethodMethodInfo[setName];
+                        dicFieldConsMethod = dicSetFieldMethodMethodInfo[setName];
                     }
                     else
                     {
-                        dicFeildConsMethod = new Dictionary<string, IList<KeyValuePair<string, ConsMethodInfo>>>();
-                        dicSetFieldMethodMethodInfo.Add(setName, dicFeildConsMethod);
+                        dicFieldConsMethod = new Dictionary<string, IList<KeyValuePair<string, ConsMethodInfo>>>();
+                        dicSetFieldMethodMethodInfo.Add(setName, dicFieldConsMethod);
                     }
 
                     IList<KeyValuePair<string, ConsMethodInfo>> lstConsMethod = null;
-                    if (dicFeildConsMethod.Keys.Contains(fieldName))
+                    if (dicFieldConsMethod.Keys.Contains(fieldName))
                     {
-                        lstConsMethod = dicFeildConsMethod[fieldName];
+                        lstConsMethod = dicFieldConsMethod[fieldName];
                     }
                     else
                     {
                         lstConsMethod = new List<KeyValuePair<string, ConsMethodInfo>>();
-                        dicFeildConsMethod.Add(fieldName, lstConsMethod);
+                        dicFieldConsMethod.Add(fieldName, lstConsMethod);
                     }
                     lstConsMethod.Add(new KeyValuePair<string, ConsMethodInfo>(conType, newConsMethodInfo));
                 }

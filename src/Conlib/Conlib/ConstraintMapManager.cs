@@ -22,17 +22,17 @@ namespace BL.Core.ConstraintsBuilder
             }
         }
 
-        private IList<KeyValuePair<string, IConstraintMap>> cacheContraintMapList = new List<KeyValuePair<string, IConstraintMap>>();
+        private IList<KeyValuePair<string, IConstraintMap>> cacheConstraintMapList = new List<KeyValuePair<string, IConstraintMap>>();
         public IConstraintMap CurConstraingMap(PACType pacType)
         {
             lock (lockObj)
             {
                 string pacTypeStr = pacType.ToString();
-                var maps = cacheContraintMapList.FirstOrDefault(t => t.Key == pacTypeStr);
+                var maps = cacheConstraintMapList.FirstOrDefault(t => t.Key == pacTypeStr);
                 if (maps.Value == null)
                 {
                     GenerateDependencyMap(pacType);
-                    maps = cacheContraintMapList.FirstOrDefault(t => t.Key == pacTypeStr);
+                    maps = cacheConstraintMapList.FirstOrDefault(t => t.Key == pacTypeStr);
                 }
                 return maps.Value;
             }
@@ -48,7 +48,7 @@ namespace BL.Core.ConstraintsBuilder
 
             IConstraintMap consMap = new ConstraintMap();
             consMap.Initialize(lstAssembly);
-            cacheContraintMapList.Add(new KeyValuePair<string, IConstraintMap>(pacTypeStr, consMap));
+            cacheConstraintMapList.Add(new KeyValuePair<string, IConstraintMap>(pacTypeStr, consMap));
         }
 
         static object lockObj = new Object();
