@@ -254,7 +254,7 @@ namespace BL.Core.ConstraintsBuilder
                 return;
             }
 
-            string setName = (record as INode).Parent.Name;
+            string setName = record.Parent.Name;
             System.Collections.Generic.IList<System.Collections.Generic.KeyValuePair<string, ConsMethodInfo>> lstCons = BL.Core.ConstraintsBuilder.ConstraintMapManager.Instance.CurConstraingMap(curPac).RetreiveFieldConstraintMethods(setName, CommonElements.Record);
             if ((lstCons != null) && lstCons.Count() > 0)
             {
@@ -262,7 +262,7 @@ namespace BL.Core.ConstraintsBuilder
                 foreach (var conMethod in lstCons)
                 {
                     var method = conMethod.Value;
-                    if (this.AttachForBLNodeConAttribute(record as INode, conMethod.Key, method))
+                    if (this.AttachForBLNodeConAttribute(record, conMethod.Key, method))
                     {
                         continue;
                     }
@@ -275,8 +275,8 @@ namespace BL.Core.ConstraintsBuilder
                                 continue;
                             }
 
-                            this.CheckIfMultipleCons(record as INode, record.ConValid, method);
-                            AttachSensitiveDepSets(record as INode, method);
+                            this.CheckIfMultipleCons(record, record.ConValid, method);
+                            AttachSensitiveDepSets(record, method);
                             break;
                         case CommonElements.ValidAll:
                             if (!IsConMatchDelegation(typeof(ConValidAllInOne), method, true))
@@ -324,7 +324,7 @@ namespace BL.Core.ConstraintsBuilder
                 foreach (var conMethodInfo in recSetCons)
                 {
                     var method = conMethodInfo.Value;
-                    if (this.AttachForBLNodeConAttribute(set as INode, conMethodInfo.Key, method))
+                    if (this.AttachForBLNodeConAttribute(set, conMethodInfo.Key, method))
                     {
                         continue;
                     }
@@ -434,7 +434,6 @@ namespace BL.Core.ConstraintsBuilder
         }
         private bool AttachForCommonFieldConAttribute<V>(BL.Core.Interface.IField field, string attr, ConsMethodInfo conMethod)
         {
-            INode node = field as INode;
             switch (attr)
             {
                 case CommonElements.Valid:
@@ -445,7 +444,7 @@ namespace BL.Core.ConstraintsBuilder
                             throw new System.InvalidOperationException("Valid cons shall not apply for list or refer field");
                         }
 
-                        this.CheckIfMultipleCons(node, field.ConValid, conMethod);
+                        this.CheckIfMultipleCons(field, field.ConValid, conMethod);
                         this.AttachSensitiveDepSets(field, conMethod);
                     }
                     break;
@@ -462,7 +461,7 @@ namespace BL.Core.ConstraintsBuilder
                 case CommonElements.Editable:
                     if (IsConMatchDelegation(typeof(ConState), conMethod, true))
                     {
-                        this.CheckIfMultipleCons(node, field.ConEditable, conMethod);
+                        this.CheckIfMultipleCons(field, field.ConEditable, conMethod);
                     }
                     break;
                 case CommonElements.WeakTypeTieredOut:
@@ -492,7 +491,7 @@ namespace BL.Core.ConstraintsBuilder
                     {
                         throw new System.InvalidOperationException("Cons mismatch");
                     }
-                    this.CheckIfMultipleCons(node, field.ConPreCheck4SetValue, conMethod);                    
+                    this.CheckIfMultipleCons(field, field.ConPreCheck4SetValue, conMethod);                    
                     break;
                 case CommonElements.ValueConverterToSetValue:
                     if (IsConMatchDelegation(typeof(ConValueConvertBack<V>), conMethod, true))
@@ -507,12 +506,12 @@ namespace BL.Core.ConstraintsBuilder
                 case CommonElements.PassiveValueSetter:
                     if (IsConMatchDelegation(typeof(ConPassiveValueSetter), conMethod, true))
                     {
-                        if (!node.IsVirtual && conMethod.LstProductCPVersion != null && conMethod.LstProductCPVersion.Count > 0 && conMethod.Enforced)
+                        if (!field.IsVirtual && conMethod.LstProductCPVersion != null && conMethod.LstProductCPVersion.Count > 0 && conMethod.Enforced)
                         {
                             throw new System.InvalidOperationException("Non-Virtual field's Passive value setter with Product CP Version data");
                         }
 
-                        if ((conMethod.ConstraintLevel > ConstraintLevel.StaticFixed) && !node.IsVirtual && ((conMethod.ConstraintExceptionType & ConstraintExceptionType.CrossTopSetValueConvertorNonVirtualFieldConsAllowed) == ConstraintExceptionType.NONE) && conMethod.Enforced)
+                        if ((conMethod.ConstraintLevel > ConstraintLevel.StaticFixed) && !field.IsVirtual && ((conMethod.ConstraintExceptionType & ConstraintExceptionType.CrossTopSetValueConvertorNonVirtualFieldConsAllowed) == ConstraintExceptionType.NONE) && conMethod.Enforced)
                         {
                             throw new System.InvalidOperationException(string.Format(CultureInfo.InvariantCulture, " [ConsChecking - BC1011] {0} is cross top set value setter", conMethod.MethodName));
                         }
